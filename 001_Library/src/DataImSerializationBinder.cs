@@ -6,9 +6,9 @@ namespace Library
 {
     public sealed class DataImSerializationBinder : SerializationBinder
     {
-        public override Type BindToType(string assemblyName,string typeName)
+        public override System.Type BindToType(string assemblyName,string typeName)
         {
-            Type toReturn=null;
+            System.Type toReturn=null;
             string assemblyLibrary = Assembly.GetExecutingAssembly().FullName;
             switch(typeName)
             {
@@ -54,7 +54,7 @@ namespace Library
                     break;
             }
 
-            return toReturn = Type.GetType(string.Format("{0}, {1}", typeName, assemblyLibrary));
+            return toReturn = System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyLibrary));
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Library.Type
         public override string ToString()
         {
             // F0 prints no decimal places; with divisor 1 this is the stored integer.
-            return String.Format("{0:F0}", _value / (float)_divisor);
+            return string.Format("{0:F0}", _value / (float)_divisor);
         }
 
 
@@ -79,7 +79,7 @@ namespace Library.Type
         public string Validate(string inputStr)
         {
             // Null or empty input is returned as is and leaves the stored value unchanged.
-            if (String.IsNullOrEmpty(inputStr)) return inputStr;
+            if (string.IsNullOrEmpty(inputStr)) return inputStr;
             // At each position the alternatives are tried in order: hh:mm, hex after 0x or x or
             // before h, binary with dots before b, then a decimal with a dot or comma. The input
             // must give exactly one match.
@@ -88,18 +88,18 @@ namespace Library.Type
             long value = 0;
             if (ms.Count == 1)
             {
-                if (!String.IsNullOrEmpty(ms[0].Groups["Time"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Time"].Value))
                 {
                     // Hour and minute digits are both read as hex, so 12:30 becomes 0x12 << 8 |
                     // 0x30 = 4656.
                     value = UInt16.Parse(ms[0].Groups["Time1"].Value, System.Globalization.NumberStyles.HexNumber);
                     value = (UInt16)((value << 8) + UInt16.Parse(ms[0].Groups["Time0"].Value, System.Globalization.NumberStyles.HexNumber));
                 }
-                if (!String.IsNullOrEmpty(ms[0].Groups["Hex"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Hex"].Value))
                 {
                     value = UInt16.Parse(ms[0].Groups["Hex"].Value, System.Globalization.NumberStyles.HexNumber);
                 }
-                if (!String.IsNullOrEmpty(ms[0].Groups["Dec"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Dec"].Value))
                 {
                     float v = 0;
                     try
@@ -110,19 +110,19 @@ namespace Library.Type
                     }
                     catch
                     {
-                        if (!String.IsNullOrEmpty(inputStr))
+                        if (!string.IsNullOrEmpty(inputStr))
                             throw new Exception("Ошибка ввода");
                     }
                     // Math.Round rounds halves to even, so 2.5 gives 2; the checked cast throws
                     // beyond the long range.
                     value = checked((long)Math.Round(v));
                 }
-                if (!String.IsNullOrEmpty(ms[0].Groups["Bin"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Bin"].Value))
                 {
                     int pos = 0;
                     char c;
                     // Dots only group digits: 1.0.1b becomes 101, value 5.
-                    String value2 = ms[0].Groups["Bin"].Value.Replace(".", "");
+                    string value2 = ms[0].Groups["Bin"].Value.Replace(".", "");
 
                     for (int i = 0; i < value2.Length; i++)    // -V104
                     {
@@ -141,7 +141,7 @@ namespace Library.Type
             {
                 // No match or several matches, as in "1 2", reject non-empty input with an
                 // input-error exception.
-                if (!String.IsNullOrEmpty(inputStr))
+                if (!string.IsNullOrEmpty(inputStr))
                     throw new Exception("Ошибка ввода");
             }
             // The checked cast throws OverflowException outside -32768..32767, for example for
@@ -249,7 +249,7 @@ namespace Library.Type
         {
             // Signed value divided by the divisor; CompareTo(object) relies on this for the left
             // side.
-            return Convert.ToDouble((Int16)this) / _divisor;
+            return System.Convert.ToDouble((Int16)this) / _divisor;
         }
 
         public Int16 ToInt16(IFormatProvider provider)

@@ -49,7 +49,7 @@ namespace Library.Type
 
         public override string ToString()
         {
-            return String.Format("{0:F0}", _value / (float)_divisor);
+            return string.Format("{0:F0}", _value / (float)_divisor);
         }
 
         public string Validate(string inputStr)
@@ -59,16 +59,16 @@ namespace Library.Type
             long value = 0;
             if (matches.Count == 1)
             {
-                if (!String.IsNullOrEmpty(matches[0].Groups["Time"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Time"].Value))
                 {
                     value = UInt16.Parse(matches[0].Groups["Time1"].Value, NumberStyles.HexNumber);
                     value = (UInt16)((value << 8) + UInt16.Parse(matches[0].Groups["Time0"].Value, NumberStyles.HexNumber));
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Hex"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Hex"].Value))
                 {
                     value = UInt16.Parse(matches[0].Groups["Hex"].Value, NumberStyles.HexNumber);
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Dec"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Dec"].Value))
                 {
                     float val = 0;
                     try
@@ -81,7 +81,7 @@ namespace Library.Type
                     }
                     value = checked((long)Math.Round(val));
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Bin"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Bin"].Value))
                 {
                     int i = 0;
                     string str = matches[0].Groups["Bin"].Value.Replace(".", "");
@@ -190,7 +190,7 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            return Convert.ToDouble((short)this) / (double)_divisor;
+            return System.Convert.ToDouble((short)this) / (double)_divisor;
         }
 
         public short ToInt16(IFormatProvider provider)
@@ -291,7 +291,7 @@ namespace Library.Type
 
         public override string ToString()
         {
-            return String.Format("{0:F1}", _value / (float)_divisor);
+            return string.Format("{0:F1}", _value / (float)_divisor);
         }
 
         #region IModBusConvertible Members
@@ -310,16 +310,16 @@ namespace Library.Type
             long value = 0;
             if (matches.Count == 1)
             {
-                if (!String.IsNullOrEmpty(matches[0].Groups["Time"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Time"].Value))
                 {
                     value = UInt16.Parse(matches[0].Groups["Time1"].Value, NumberStyles.HexNumber);
                     value = (UInt16)((value << 8) + UInt16.Parse(matches[0].Groups["Time0"].Value, NumberStyles.HexNumber));
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Hex"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Hex"].Value))
                 {
                     value = UInt16.Parse(matches[0].Groups["Hex"].Value, NumberStyles.HexNumber);
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Dec"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Dec"].Value))
                 {
                     float val = 0;
                     try
@@ -332,7 +332,7 @@ namespace Library.Type
                     }
                     value = checked((long)Math.Round(val));
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Bin"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Bin"].Value))
                 {
                     int i = 0;
                     string str = matches[0].Groups["Bin"].Value.Replace(".", "");
@@ -432,7 +432,7 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            return Convert.ToDouble((short)this) / (double)_divisor;
+            return System.Convert.ToDouble((short)this) / (double)_divisor;
         }
 
         public short ToInt16(IFormatProvider provider)
@@ -533,7 +533,7 @@ namespace Library.Type
 
         public override string ToString()
         {
-            return String.Format("{0:F2}", _value / (float)_divisor);
+            return string.Format("{0:F2}", _value / (float)_divisor);
         }
 
         #region IModBusConvertible Members
@@ -552,16 +552,16 @@ namespace Library.Type
             long value = 0;
             if (matches.Count == 1)
             {
-                if (!String.IsNullOrEmpty(matches[0].Groups["Time"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Time"].Value))
                 {
                     value = UInt16.Parse(matches[0].Groups["Time1"].Value, NumberStyles.HexNumber);
                     value = (UInt16)((value << 8) + UInt16.Parse(matches[0].Groups["Time0"].Value, NumberStyles.HexNumber));
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Hex"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Hex"].Value))
                 {
                     value = UInt16.Parse(matches[0].Groups["Hex"].Value, NumberStyles.HexNumber);
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Dec"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Dec"].Value))
                 {
                     float val = 0;
                     try
@@ -574,7 +574,7 @@ namespace Library.Type
                     }
                     value = checked((long)Math.Round(val));
                 }
-                if (!String.IsNullOrEmpty(matches[0].Groups["Bin"].Value))
+                if (!string.IsNullOrEmpty(matches[0].Groups["Bin"].Value))
                 {
                     int i = 0;
                     string str = matches[0].Groups["Bin"].Value.Replace(".", "");
@@ -674,7 +674,7 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            return Convert.ToDouble((short)this) / (double)_divisor;
+            return System.Convert.ToDouble((short)this) / (double)_divisor;
         }
 
         public short ToInt16(IFormatProvider provider)

@@ -78,18 +78,18 @@ namespace Library.Type
             {
                 case 0:
                 case 1:
-                    return String.Format("{0}", _value);
+                    return string.Format("{0}", _value);
                 case 10:
                     // 1234 with divisor 10 shows 123.4, using the current culture's separator.
-                    return String.Format("{0:F1}", _value / (float)_divisor);
+                    return string.Format("{0:F1}", _value / (float)_divisor);
                 case 100:
-                    return String.Format("{0:F2}", _value / (float)_divisor);
+                    return string.Format("{0:F2}", _value / (float)_divisor);
                 case 1000:
-                    return String.Format("{0:F3}", _value / (float)_divisor);
+                    return string.Format("{0:F3}", _value / (float)_divisor);
                 default:
                     // Any other divisor uses F, which applies the culture's default number of
                     // decimals.
-                    return String.Format("{0:F}", _value / (float)_divisor);
+                    return string.Format("{0:F}", _value / (float)_divisor);
             }
         }
     }

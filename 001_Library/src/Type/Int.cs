@@ -70,7 +70,7 @@ namespace Library.Type
         public override string ToString()
         {
             // F0 prints the integer without decimals.
-            return String.Format("{0:F0}", _value / (double)_divisor);
+            return string.Format("{0:F0}", _value / (double)_divisor);
         }
 
 
@@ -87,19 +87,19 @@ namespace Library.Type
             long value = 0;
             if (ms.Count == 1)
             {
-                if (!String.IsNullOrEmpty(ms[0].Groups["Time"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Time"].Value))
                 {
                     // Hours and minutes are read as hex: 08:15 gives 0x08 << 8 | 0x15 = 2069.
                     value = UInt16.Parse(ms[0].Groups["Time1"].Value, System.Globalization.NumberStyles.HexNumber);
                     value = (UInt16)((value << 8) + UInt16.Parse(ms[0].Groups["Time0"].Value, System.Globalization.NumberStyles.HexNumber));
                 }
-                if (!String.IsNullOrEmpty(ms[0].Groups["Hex"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Hex"].Value))
                 {
                     // Hex is parsed as Int32, so FFFFFFFF gives -1 and more than eight digits
                     // throw OverflowException.
                     value = Int32.Parse(ms[0].Groups["Hex"].Value, System.Globalization.NumberStyles.HexNumber);
                 }
-                if (!String.IsNullOrEmpty(ms[0].Groups["Dec"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Dec"].Value))
                 {
                     double v = 0;
                     try
@@ -110,17 +110,17 @@ namespace Library.Type
                     }
                     catch
                     {
-                        if (!String.IsNullOrEmpty(inputStr))
+                        if (!string.IsNullOrEmpty(inputStr))
                             throw new Exception("Ошибка ввода");
                     }
                     // Rounded to the nearest integer, halves to even.
                     value = checked((long)Math.Round(v));
                 }
-                if (!String.IsNullOrEmpty(ms[0].Groups["Bin"].Value))
+                if (!string.IsNullOrEmpty(ms[0].Groups["Bin"].Value))
                 {
                     int pos = 0;
                     char c;
-                    String value2 = ms[0].Groups["Bin"].Value.Replace(".", "");
+                    string value2 = ms[0].Groups["Bin"].Value.Replace(".", "");
 
                     for (int i = 0; i < value2.Length; i++)    // -V104
                     {
@@ -139,7 +139,7 @@ namespace Library.Type
             {
                 // No match or several matches on non-empty text raise an input-error exception and
                 // keep the old value.
-                if (!String.IsNullOrEmpty(inputStr))
+                if (!string.IsNullOrEmpty(inputStr))
                     throw new Exception("Ошибка ввода");
             }
             // Checked, so results outside the int range throw OverflowException instead of
@@ -247,7 +247,7 @@ namespace Library.Type
         public double ToDouble(IFormatProvider provider)
         {
             // Only the low word counts: -1 gives 65535 and 70000 gives 4464.
-            return Convert.ToDouble((UInt16)this) / _divisor;
+            return System.Convert.ToDouble((UInt16)this) / _divisor;
         }
 
         public Int16 ToInt16(IFormatProvider provider)

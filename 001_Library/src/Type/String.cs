@@ -99,7 +99,7 @@ namespace Library.Type
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			System.Text.Encoding enc = System.Text.Encoding.GetEncoding(1251);
-			string str = enc.GetString(Type.Convert.ArrayInt16ToArrayByte(arrayModbus, 0, 0));
+			string str = enc.GetString(Library.Convert.ArrayInt16ToArrayByte(arrayModbus, 0, 0));
 			foreach (char c in str)
 			{
 				// Stops at the first character whose low eight bits are zero, such as the zero
