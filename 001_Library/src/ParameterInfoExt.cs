@@ -204,9 +204,9 @@ namespace Library
                 xmlNodeItem.Value = ValueTypeToResorceXmlString();
                 nodeRoot.Attributes.Append((XmlAttribute) xmlNodeItem);
 
-                if (ValueTypeToResorceXmlString() == "string")
+                if (_value is Type.String)
                 {
-                    xmlNodeItem = xmlDocument.CreateAttribute("length");
+                    xmlNodeItem = xmlDocument.CreateAttribute("size");
                     xmlNodeItem.Value = ((Type.String) _value).Length.ToString();
                     nodeRoot.Attributes.Append((XmlAttribute) xmlNodeItem);
                 }
@@ -422,7 +422,7 @@ namespace Library
             // значение по-умую
             if (_valueDefault != null)
             {
-                s = s + separator + "default " + _valueDefault.ToString();
+                s = s + separator + "default " + _valueDefault.ToString().Replace(',', '.');
             }
 
             //категория параметра

@@ -107,8 +107,7 @@ namespace Library
             string nameFile=null;
             foreach (var file in arrayRes)
             {
-                nameFile = file.Substring(file.LastIndexOf("\\") + 1);
-                nameFile = nameFile.Substring(0, nameFile.LastIndexOf("."));
+                nameFile = Path.GetFileNameWithoutExtension(file);
                 if (nameFile == deviceID.ToString("X4"))
                 {
                     resourceIm = new ResourceIM(file);

@@ -182,9 +182,9 @@ namespace Library
             XmlElement temp = destXmlDoc.CreateElement("Temp");
             temp.InnerXml = sourceNode.InnerXml;
             
-            foreach (XmlNode item in sourceNode)
+            while (temp.HasChildNodes)
             {
-                destNode.AppendChild(item);
+                destNode.AppendChild(temp.FirstChild);
             }
         }
 
@@ -504,7 +504,7 @@ namespace Library
                             retList.Remove(ourList[j]);
                         }
                     }
-                    if (!isFind) retList.Add(node);
+                    if (!isFind && node.Attributes["remove"] == null) retList.Add(node);
                 }
             }
 
@@ -525,8 +525,7 @@ namespace Library
             string respath = null;
             foreach (var file in files)
             {
-                respath = file.Substring(file.LastIndexOf("\\") + 1);
-                respath = respath.Substring(0, respath.LastIndexOf("."));
+                respath = Path.GetFileNameWithoutExtension(file);
                 if (respath == deviceID.ToString("X4"))
                 {
                     resourceIM = new ResourceIM(file);
