@@ -88,6 +88,39 @@ public class ParameterInfoTests
     }
 
     [Fact]
+    public void DescriptionPartsParseCompareAndFind()
+    {
+        Parameter a12 = Parameter.Parse("A1.2");
+        Assert.Equal("A", a12.GroupName);
+        Assert.Equal(new uint[] { 1, 2 }, a12.ParameterNumber);
+        Assert.True(a12.CompareTo(Parameter.Parse("A1.10")) < 0);
+        Assert.True(a12.CompareTo(Parameter.Parse("B1.1")) < 0);
+        Assert.True(a12 == new Parameter("A", 1, 2));
+        Assert.True(a12 != Parameter.Parse("A1.3"));
+        Assert.Equal("Найдено больше двух совпадений", Assert.Throws<Exception>(() => Parameter.Parse("A1.2  B1.3")).Message);
+        Assert.Equal("Совпадения не найдены", Assert.Throws<Exception>(() => Parameter.Parse("1.2")).Message);
+        Assert.Equal("Некорректное значение", Assert.Throws<Exception>(() => Parameter.Parse("A01.2")).Message);
+
+        CategoryCollection categories = CategoryCollection.Parse("Настройки;Тепло;");
+        Assert.Equal(new[] { "Настройки", "Тепло" }, categories[0]);
+        Assert.Equal("Настройки;Тепло;", categories.ToString());
+        Assert.Equal(0, categories.CompareTo(new ParameterInfo(Temperature).Category));
+        Assert.Equal(1, categories.CompareTo(CategoryCollection.Parse("Настройки;")));
+        Assert.Null(CategoryCollection.Parse(""));
+        Assert.Equal("Нет категорий", new CategoryCollection().ToString());
+        Assert.Throws<Exception>(() => CategoryCollection.Parse("Настройки"));
+
+        RangeItemCollection range = new RangeItemCollection(new object[] { new Hex(1), new Hex(2) }, new[] { "Один", "Два" });
+        Assert.True(range.Exists((object)new Hex(2)));
+        Assert.False(range.Exists((object)new Hex(3)));
+        Assert.Equal("Такое значение существует", Assert.Throws<Exception>(() => range.Add(new RangeItem(new Hex(1), "Ещё один"))).Message);
+
+        BitDescriptionCollection bits = new ParameterInfo(Temperature).DescriptionBit;
+        Assert.Null(bits.Find(1));
+        Assert.Equal("Тип не соотвествует заданному", Assert.Throws<Exception>(() => new ParameterInfo(Temperature).Value = new Hex(1)).Message);
+    }
+
+    [Fact]
     public void XmlElementGivesDescription()
     {
         ParameterInfo p = new ParameterInfo(Element(
