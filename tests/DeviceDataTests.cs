@@ -62,6 +62,10 @@ public class DeviceDataTests
         Assert.Equal(1, Library.Convert.ArrayByteToVar(out ui, b, 2));
         Assert.Equal(1, Library.Convert.ArrayByteToVar(out by, b, 5));
 
+        ushort[] words = new ushort[3];
+        Assert.Equal(0, Library.Convert.ArrayByteToArrayUInt16(ref words, new byte[] { 0x12, 0x34, 0x56, 0x78 }, 1, 0));
+        Assert.Equal(new ushort[] { 0, 0x1234, 0x5678 }, words);
+
         Assert.Equal(new byte[] { 0x01, 0x02, 0xFF, 0xFF }, Library.Convert.ShortArrToByteArr(new short[] { 0x0102, -1 }));
         Assert.Equal(new byte[] { 0x02, 0x01, 0x34, 0x12 }, Library.Convert.ArrayInt16ToArrayByte(new short[] { 0x0102, 0x1234 }, 0, 0));
 

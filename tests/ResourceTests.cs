@@ -199,5 +199,12 @@ public class ResourceTests : IDisposable
         Assert.EndsWith("base.rxml", all.Find(2587, new Version(1, 0)).Single().FileName);
         Assert.EndsWith("device.rxml", all.FindWithBiggestVersion(2587).Single().FileName);
         Assert.Empty(all.Find(7));
+
+        Write("hex/a.rxml", "<Resource><Id>0x0A1B</Id><Version>1.0</Version><Parameters/></Resource>");
+        Write("hex/b.rxml", "<Resource><Id>0x0A1B</Id><Version>1.2</Version><Parameters/></Resource>");
+        Write("hex/c.rxml", "<Resource><Id>7</Id><Version>3.0</Version><Parameters/></Resource>");
+        ResourceImXmlCollection hex = ResourceImXmlCollection.LoadCollection(Path.Combine(_dir, "hex"));
+        Assert.EndsWith("b.rxml", hex.FindWithBiggestVersion(0x0A1B).Single().FileName);
+        Assert.EndsWith("c.rxml", hex.FindWithBiggestVersion(7).Single().FileName);
     }
 }

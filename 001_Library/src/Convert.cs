@@ -114,7 +114,7 @@ namespace Library
 
         public static int ArrayByteToArrayUInt16(ref ushort[] arrayDestination, byte[] arraySource,  int indexDestination, int indexSource)
         {
-            for(int i=0; i!=arrayDestination.Length; i++)
+            for(int i=0; i!=arrayDestination.Length - indexDestination; i++)
                 ArrayByteToVar(out arrayDestination[i+indexDestination], arraySource, (uint)(indexSource + (i*2)));
 
             return 0;

@@ -64,7 +64,7 @@ namespace Library
             {
                 var xmlVer = item.XmlDocumentCompile.SelectSingleNode("/Resource/Version");
                 var xmlId = item.XmlDocumentCompile.SelectSingleNode("/Resource/Id");
-                if (xmlVer != null && xmlId != null && new Version(xmlVer.InnerText) > maxVer && UInt16.Parse(xmlId.InnerText) == id)
+                if (xmlVer != null && xmlId != null && new Version(xmlVer.InnerText) > maxVer && ParameterInfo.GetValueFromString(xmlId.InnerText) == id)
                 {
                     maxVer = new Version(xmlVer.InnerText);
                 }
