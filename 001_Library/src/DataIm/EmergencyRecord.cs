@@ -12,11 +12,6 @@ namespace Library.DataIm
         public Preemergency() : base(20)
         {
         }
-
-        public int FillRecord(byte[] buffer, int startIndex, Version versionIm)
-        {
-            return ReadRegisters(buffer, startIndex);
-        }
     }
 
     [Serializable]
@@ -24,11 +19,6 @@ namespace Library.DataIm
     {
         public Emergency() : base(35)
         {
-        }
-
-        public int FillRecord(byte[] buffer, int startIndex, Version versionIm)
-        {
-            return ReadRegisters(buffer, startIndex);
         }
     }
 

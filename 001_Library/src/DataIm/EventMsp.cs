@@ -14,7 +14,7 @@ namespace Library.DataIm
 
         public int FillRecord(byte[] buffer)
         {
-            return ReadRegisters(buffer, 0);
+            return FillRecord(buffer, 0, null);
         }
     }
 }

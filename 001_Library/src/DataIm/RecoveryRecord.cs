@@ -11,10 +11,5 @@ namespace Library.DataIm
         public RecoveryRecord() : base(110)
         {
         }
-
-        public int FillRecord(byte[] buffer, int startIndex, Version versionIm)
-        {
-            return ReadRegisters(buffer, startIndex);
-        }
     }
 }

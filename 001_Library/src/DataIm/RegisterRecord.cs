@@ -22,9 +22,10 @@ namespace Library.DataIm
         }
 
         /// <summary>
-        /// Reads the registers from startIndex on and returns the index after them.
+        /// Reads the registers from startIndex on and returns the index after them; every
+        /// version of the device keeps the same layout.
         /// </summary>
-        protected int ReadRegisters(byte[] buffer, int startIndex)
+        public int FillRecord(byte[] buffer, int startIndex, Version versionIm)
         {
             int index = startIndex;
             for (int i = 0; i < _registers.Length; i++)

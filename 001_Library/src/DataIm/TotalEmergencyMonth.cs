@@ -11,10 +11,5 @@ namespace Library.DataIm
         public TotalEmergencyMonth() : base(250)
         {
         }
-
-        public int FillRecord(byte[] buffer, int startIndex, Version versionIm)
-        {
-            return ReadRegisters(buffer, startIndex);
-        }
     }
 }
