@@ -20,6 +20,10 @@ public class DeviceDataTests
 
         DateTimeIm later = new DateTimeIm(new byte[] { 0x16, 0x30, 0x25, 0x10, 0x24, 0x12 });
         Assert.True(later != fromBytes);
+        DateTimeIm none = null;
+        Assert.False(later == none);
+        Assert.True(later != none);
+        Assert.True(none == null);
         Assert.True(later.CompareTo(fromBytes) > 0);
         DateTimeIm clone = (DateTimeIm)later.Clone();
         Assert.True(clone == later);

@@ -42,6 +42,8 @@ public class FlashSlotTests
         Put16(b, 130, 12);
         Put32(b, 198436, 2);
         Put16(b, 198506, 100);
+        Put16(b, 138, 0x0506);
+        Put16(b, 140, -3);
         Put16(b, 142, 0x1234);
         Array.Copy(Date, 0, b, 144, 6);
         b[1397] = pduMajor;
@@ -64,6 +66,8 @@ public class FlashSlotTests
         Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, slot.numberIdIM);
         Assert.Equal(new byte[] { 30, 31, 32, 33, 34, 35 }, new[] { slot.minute, slot.second, slot.day, slot.hour, slot.year, slot.month });
         Assert.Equal(-2, slot.commandRegister);
+        Assert.Equal(0x0506, slot.currentStatusTechRegisterBlock);
+        Assert.Equal(-3, slot.currentStatusEmergencyRegisterBlock);
         Assert.Equal(new ushort[] { 40, 41, 42, 43, 44, 45 }, new[] { slot.currentQuantityOfEmergencyRecords, slot.currentQuantityOfCommandRecords,
             slot.currentQuantityOfChangeRecords, slot.currentQuantityOfDiagnosticRecords, slot.currentQuantityOfRecoveryRecords, slot.currentQuantityOfProblemRecords });
         Assert.Equal(new uint[] { 2, 2, 2, 2, 2, 2 }, new[] { slot.totalOfEmergencyRecords, slot.totalOfCommandRecords, slot.totalOfChangeRecords,
@@ -198,6 +202,8 @@ public class FlashSlotTests
         PDUFlashSlot loaded = (PDUFlashSlot)Load(old);
         Assert.Equal(slot.changeRecords[0].DateTime.DateTime, loaded.changeRecords[0].DateTime.DateTime);
         Assert.Equal(slot.emrgencyRecords[1].Preemergency[4].Registers, loaded.emrgencyRecords[1].Preemergency[4].Registers);
+        Assert.Equal(slot.GroupB, loaded.GroupB);
+        Assert.Equal(slot.GroupG, loaded.GroupG);
     }
 
     [Serializable]

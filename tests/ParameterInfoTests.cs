@@ -63,6 +63,10 @@ public class ParameterInfoTests
         Assert.Equal("0x20", fromRegister.Value.ToString());
         Assert.Equal(10, ((Library.Type.String)new ParameterInfo(new[] { "Имя", "vs10" }).Value).Length);
         Assert.IsType<Time>(new ParameterInfo(new[] { "Время", "vt" }).Value);
+        ParameterInfo time = new ParameterInfo(new[] { "Время", "vt", "r00:00 23:59", "default 12:30" });
+        Assert.Equal("12:30", time.Value.ToString());
+        Assert.Equal("23:59", time.MaxValue.ToString());
+        Assert.Null(new ParameterInfo(new[] { "Адрес", "vx", "ModBusRf r x" }).RegisterRf);
         Assert.IsType<ByteExt>(new ParameterInfo(new[] { "Смещение", "vbyteext" }).Value);
         Assert.IsType<Int>(new ParameterInfo(new[] { "Счётчик", "vint" }).Value);
         Assert.IsType<Dec1000>(new ParameterInfo(new[] { "Давление", "vd1000" }).Value);
@@ -97,6 +101,8 @@ public class ParameterInfoTests
         Assert.True(a12.CompareTo(Parameter.Parse("B1.1")) < 0);
         Assert.True(a12 == new Parameter("A", 1, 2));
         Assert.True(a12 != Parameter.Parse("A1.3"));
+        Assert.True(a12 != Parameter.Parse("A1.2.1"));
+        Assert.True(a12.CompareTo(Parameter.Parse("A1.2.1")) < 0);
         Assert.Equal("Найдено больше двух совпадений", Assert.Throws<Exception>(() => Parameter.Parse("A1.2  B1.3")).Message);
         Assert.Equal("Совпадения не найдены", Assert.Throws<Exception>(() => Parameter.Parse("1.2")).Message);
         Assert.Equal("Некорректное значение", Assert.Throws<Exception>(() => Parameter.Parse("A01.2")).Message);
@@ -178,7 +184,7 @@ public class ParameterInfoTests
             new[] { "Уставка", "vd10", "r0 10", "default 5.5" },
             Mode,
             new[] { "Имя", "vs20", "default \"Насос\"" },
-            new[] { "Время", "vt", "ModBus r 7" },
+            new[] { "Время", "vt", "r00:00 23:59", "default 12:30", "ModBus r 7" },
             new[] { "Счётчик", "vint", "r-5 70000" },
         };
         XmlDocument doc = new XmlDocument();

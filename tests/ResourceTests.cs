@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml;
 using Library;
 using Library.Type;
@@ -12,13 +13,13 @@ using Xunit;
 public class ResourceTests : IDisposable
 {
     const string BaseXml =
-        "<Resource><Name>Насос</Name><Id>2587</Id><Version>1.0</Version><Parameters>" +
+        "<Resource><Name>Насос</Name><Id>2587</Id><Version>1.0</Version><Parameters><!-- базовые -->" +
         "<A1.1 type='d10'><description>Температура</description><unit>°C</unit></A1.1>" +
         "<A1.2><description>Режим</description></A1.2>" +
         "<A1.3 hide='true'><description>Адрес</description></A1.3>" +
         "</Parameters><Items><Item>1</Item></Items></Resource>";
     const string DeviceXml =
-        "<Resource><parent>base.rxml</parent><Version>1.1</Version><Parameters>" +
+        "<Resource><parent>base.rxml</parent><Version>1.1</Version><Parameters><!-- свои -->" +
         "<A1.1 name='A1.1'><description>Температура воды</description></A1.1>" +
         "<A1.2 remove='true'/>" +
         "<A1.3 hide=''/>" +
@@ -125,6 +126,23 @@ public class ResourceTests : IDisposable
         Assert.Equal("Общий", res.GetParameter("/Resource/Parameters/A0.1").Description);
         Assert.Null(res.GetParameter("/Resource/Parameters/A1.2"));
         Assert.Null(res.GetParameter("/Resource/Parameters/A9.9"));
+
+        ResourceIMXml alone = new ResourceIMXml();
+        Assert.True(Task.Run(() => alone.ResourceImFromFile(Write("alone.rxml", "<Resource><parent/><Name>Один</Name></Resource>"))).Wait(10000));
+        Assert.Equal("Один", alone.XmlDocumentCompile.SelectSingleNode("/Resource/Name").InnerText);
+    }
+
+    [Fact]
+    public void XmlResourceCompilesNodesWithIds()
+    {
+        Write("base.rxml", "<Resource><Items><Item id='1'>1</Item></Items><Modes><Mode id='auto'>Авто</Mode></Modes></Resource>");
+        ResourceIMXml res = new ResourceIMXml();
+        res.ResourceImFromFile(Write("device.rxml", "<Resource><parent>base.rxml</parent><Items><Item>2</Item></Items>" +
+            "<Modes><Mode id='auto'>Автомат</Mode></Modes><G id='1'>x</G><G id='1'>y</G><G>z</G></Resource>"));
+        XmlDocument compiled = res.XmlDocumentCompile;
+        Assert.Equal(new[] { "1", "2" }, compiled.SelectNodes("/Resource/Items/Item").Cast<XmlNode>().Select(n => n.InnerText));
+        Assert.Equal("Автомат", compiled.SelectSingleNode("/Resource/Modes").InnerText);
+        Assert.NotNull(compiled.SelectSingleNode("/Resource/G[.='z']"));
     }
 
     [Fact]

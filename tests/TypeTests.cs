@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Library.Type;
 using Xunit;
 
@@ -70,6 +71,12 @@ public class TypeTests
         Assert.True(new ByteExt((short)-56).CompareTo(new ByteExt((short)10)) < 0);
         Assert.True(new Int(70000).CompareTo(new Int(5)) > 0);
         Assert.True(new Int(7) == new Int(7));
+        Int none = null;
+        Assert.False(new Int(7) == none);
+        Assert.False(new Int(7).Equals(none));
+        Assert.True(none == null);
+        Assert.Equal("70000", (new Int(40000) + new Int(30000)).ToString());
+        Assert.Equal("40000", ((Int)(ushort)40000).ToString());
         Assert.Equal(new Library.Type.String("ab", 5), new Library.Type.String("ab", 9));
         Assert.True(new Dec1(3).CompareTo(new Dec1(2)) > 0);
     }
@@ -96,5 +103,27 @@ public class TypeTests
         dec10.Validate("1.5");
         Assert.ThrowsAny<Exception>(() => dec10.Validate("x"));
         Assert.Equal("1,5", dec10.ToString());
+
+        Library.Type.String text = new Library.Type.String("ab", 3);
+        Assert.ThrowsAny<Exception>(() => text.Validate("abcd"));
+        Assert.Equal("\"ab\"", text.ToString());
+    }
+
+    [Fact]
+    public void DecimalPointReadsAsSuchInAnyCulture()
+    {
+        CultureInfo saved = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        try
+        {
+            Assert.Equal("2", new Dec1(0).Validate("2.4"));
+            Assert.Equal("1.5", new Dec10(0).Validate("1.5"));
+            Assert.Equal("1.25", new Dec100(0).Validate("1,25"));
+            Assert.Equal("1.500", new Dec1000(0).Validate("1.5"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = saved;
+        }
     }
 }

@@ -11,12 +11,13 @@ namespace Library
 
         public static bool operator ==(DateTimeIm o1, DateTimeIm o2)
         {
+            if ((object)o1 == null || (object)o2 == null) return (object)o1 == (object)o2;
             return Compare(o1, o2) == 0;
         }
 
         public static bool operator !=(DateTimeIm o1, DateTimeIm o2)
         {
-            return Compare(o1, o2) != 0;
+            return !(o1 == o2);
         }
 
         public DateTimeIm()

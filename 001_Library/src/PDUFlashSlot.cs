@@ -203,7 +203,7 @@ namespace Library
                 _versionPdu = new Version();
                 _versionPdu = (Version)info.GetValue("_versionPdu", _versionPdu.GetType());
             }
-            if (_versionPdu != null && _versionPdu >= new Version(4, 0))
+            if (_versionPdu != null && _versionPdu >= new Version(3, 2))
             {
                 GroupB = new short[0];
                 GroupB = (short[])info.GetValue("GroupB", GroupB.GetType());
@@ -309,6 +309,8 @@ namespace Library
             Convert.ArrayByteToVar(out maxQuantityOfDiagnosticRecords, buffer, (uint)SlotOffsetMap.maxQuantityOfDiagnosticRecords);
             Convert.ArrayByteToVar(out maxQuantityOfRecoveryRecords, buffer, (uint)SlotOffsetMap.maxQuantityOfRecoveryRecords);
             Convert.ArrayByteToVar(out maxQuantityOfProblemRecords, buffer, (uint)SlotOffsetMap.maxQuantityOfProblemRecords);
+            Convert.ArrayByteToVar(out currentStatusTechRegisterBlock, buffer, (uint)SlotOffsetMap.currentStatusTechRegisterBlock);
+            Convert.ArrayByteToVar(out currentStatusEmergencyRegisterBlock, buffer, (uint)SlotOffsetMap.currentStatusEmergencyRegisterBlock);
             _versionPdu = new Version(buffer[(uint)SlotOffsetMap.VersionPdu], buffer[(uint)SlotOffsetMap.VersionPdu + 1]);
             if (_versionPdu == new Version(255, 255))
             {

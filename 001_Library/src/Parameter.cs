@@ -86,6 +86,8 @@ namespace Library
                         break;
                     }
                 }
+                if (result == 0)
+                    result = ((Parameter)x).parameterNumber.Length - ((Parameter)y).parameterNumber.Length;
             }
       
             return result;
@@ -112,6 +114,8 @@ namespace Library
                         break;
                     }
                 }
+                if (result == 0)
+                    result = ((Parameter)x).parameterNumber.Length - ((Parameter)y).parameterNumber.Length;
             }
 
             return result;
@@ -126,7 +130,7 @@ namespace Library
 
         public static Parameter Parse(string s)
         {
-            Regex regex = new Regex(@"(?:^|\s)([A-z]+)((?:[0-9]+\.)*(?:[0-9])+)(?:\s|$)");
+            Regex regex = new Regex(@"(?:^|\s)([A-Za-z]+)((?:[0-9]+\.)*(?:[0-9])+)(?:\s|$)");
             MatchCollection matches = regex.Matches(s);
             
             if (matches.Count == 2)

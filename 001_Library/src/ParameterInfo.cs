@@ -146,7 +146,7 @@ namespace Library
                     long v = 0;
                     foreach (Char b in mc[0].Groups["Bin"].Value)
                     {
-                        if (b == '1') v += 2 ^ n;
+                        if (b == '1') v += 1L << (n - 1);
                         n--;
                     }
                     return v;
@@ -240,13 +240,14 @@ namespace Library
                             _category = new CategoryCollection();
                         foreach (Match m in mc)
                         {
+                            if (m.Groups["value"].Value.Length == 0) continue;
                             _category.Add(m.Groups["value"].Value.Remove(m.Groups["value"].Value.Length - 1, 1).Split(';'));
                         }
                     }
                 }
                 if (_value is ICloneable && _value is IValidateInput)
                 {
-                    r = new Regex("(?i:default\\s+((?<Value>[.0-9xXa-fA-F-hb]+)|\"(?<Value>(.[^\"]+))\"))");
+                    r = new Regex("(?i:default\\s+((?<Value>[.0-9xXa-fA-F-hb:]+)|\"(?<Value>(.[^\"]+))\"))");
                     mc = r.Matches(formatString[i]);
                     if (mc.Count != 0 && mc[0].Success)
                     {
@@ -276,7 +277,7 @@ namespace Library
                             formatString[i], formatString[i], mc[0]), "", System.Windows.Forms.MessageBoxButtons.OK,
                             System.Windows.Forms.MessageBoxIcon.Warning);
                 }
-                r = new Regex("(?:^|\\s)(name)\\s+([A-z]+)((?:[0-9]+\\.)*(?:[0-9])+)(?:\\s|$)");
+                r = new Regex("(?:^|\\s)(name)\\s+([A-Za-z]+)((?:[0-9]+\\.)*(?:[0-9])+)(?:\\s|$)");
                 mc = r.Matches(formatString[i]);
                 if (mc.Count != 0)
                 {
@@ -300,8 +301,8 @@ namespace Library
                             formatString[i], formatString[i], mc[0]), "", System.Windows.Forms.MessageBoxButtons.OK,
                             System.Windows.Forms.MessageBoxIcon.Warning);
                 }
-                const string oneVal = @"(?<Value>[.0-9xXa-fA-F-hb]+)(\s?""(?<Description>(\w|[,.()-]|\s)*)""){0,1}";
-                r = new Regex("(?:^|\\s)(?:r)(?<ValueArray>" + oneVal + "(?:(?<Separator>\\s+(?=[.0-9xXa-fA-F-hb]))*(?<ValueX>[.0-9xXa-fA-F-hb]+|(?:\\s*(?<Separator>,)\\s*" + oneVal + ")*)))(?:|$)");
+                const string oneVal = @"(?<Value>[.0-9xXa-fA-F-hb:]+)(\s?""(?<Description>(\w|[,.()-]|\s)*)""){0,1}";
+                r = new Regex("(?:^|\\s)(?:r)(?<ValueArray>" + oneVal + "(?:(?<Separator>\\s+(?=[.0-9xXa-fA-F-hb:]))*(?<ValueX>[.0-9xXa-fA-F-hb:]+|(?:\\s*(?<Separator>,)\\s*" + oneVal + ")*)))(?:|$)");
                 mc = r.Matches(formatString[i]);
                 if (mc.Count != 0 && mc[0].Success)
                 {
@@ -456,9 +457,9 @@ namespace Library
                                 _registerRf.Attribute = Butek.ModBus.RegisterAtr.Both;
                                 break;
                         }
+                        val = GetValueFromString(mc[0].Groups["length"].Value);
+                        if (val != null) _registerRf.Length = val.Value; else _registerRf.Length = 1;
                     }
-                    val = GetValueFromString(mc[0].Groups["length"].Value);
-                    if (val != null) _registerRf.Length = val.Value; else _registerRf.Length = 1;
                 }
                 r = new Regex("(?:^|\\s)bit(?<number>[0-9]+)\\s+\"(?<value>(?:(?:[()!.,-:%']|\\w|\\s|\"\"))+)\"");
                 mc = r.Matches(formatString[i]);

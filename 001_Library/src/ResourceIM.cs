@@ -112,6 +112,7 @@ namespace Library
                 {
                     resourceIm = new ResourceIM(file);
                     nameFile = (string)resourceIm.GetObject("Name");
+                    resourceIm.Close();
                     break;
                 }
                 nameFile = null; 

@@ -47,6 +47,7 @@ namespace Library
                     xmlDoc = new XmlDocument();
                     xmlDoc.Load(fileName);
                 }
+                else break;
                 _xmlDocs.Add(xmlDoc);
                 xmlNodeList = xmlDoc.GetElementsByTagName("parent");
             }
@@ -198,7 +199,7 @@ namespace Library
             foreach (XmlNode childNode in childNodes)
             {
                 //если флаг игнорировать, ничего не делаем
-                if (name != null && ((childNode.Name == name && id != null && childNode.Attributes != null && childNode.Attributes["id"].Value == id)
+                if (name != null && ((childNode.Name == name && id != null && childNode.Attributes != null && childNode.Attributes["id"] != null && childNode.Attributes["id"].Value == id)
                     || (childNode.Name == name && id == null && (childNode.Attributes == null || childNode.Attributes["id"] == null)))) continue;
 
                 if (childNode.NodeType == XmlNodeType.Comment || childNode.NodeType == XmlNodeType.Text) continue;
@@ -372,7 +373,7 @@ namespace Library
                                 XmlNode xml = childNode;
                                 XmlNodeList testNodes;
                                 if (childNode.Attributes != null && childNode.Attributes["id"] != null)
-                                    testNodes = parent.SelectNodes(path + "/" + childNode.Name + "[@id =" + childNode.Attributes["id"].Value + "]");
+                                    testNodes = parent.SelectNodes(path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]");
                                 else
                                     testNodes = parent.SelectNodes(path + "/" + childNode.Name);
 
@@ -385,7 +386,7 @@ namespace Library
                                         if ((childNode.Attributes == null && n.Attributes == null) ||
                                              (childNode.Attributes != null && n.Attributes != null && (
                                                 (childNode.Attributes.Count == 0 && n.Attributes.Count == 0) ||
-                                                (n.Attributes["id"] == null && childNode.Attributes["id"] == null) || (n.Attributes["id"].Value == childNode.Attributes["id"].Value)))
+                                                (n.Attributes["id"] == null && childNode.Attributes["id"] == null) || (n.Attributes["id"] != null && childNode.Attributes["id"] != null && n.Attributes["id"].Value == childNode.Attributes["id"].Value)))
                                              )
                                         {
                                             count++;
@@ -480,6 +481,7 @@ namespace Library
             foreach (var item in _xmlDocs[_xmlDocs.Count - 1].GetElementsByTagName("Parameters")[0].ChildNodes)
             {
                 XmlNode node = (XmlNode)item;
+                if (node.NodeType == XmlNodeType.Comment) continue;
                 ourList.Add(node);
                 retList.Add(node);
             }
@@ -494,6 +496,7 @@ namespace Library
                 foreach (var item in _xmlDocs[i].GetElementsByTagName("Parameters")[0].ChildNodes)
                 {
                     XmlNode node = (XmlNode)item;
+                    if (node.NodeType == XmlNodeType.Comment) continue;
                     bool isFind = false;
                     for (int j = 0; j < ourList.Count; j++)
                     {
@@ -531,6 +534,7 @@ namespace Library
                     resourceIM = new ResourceIM(file);
                     // получение имени устройства
                     respath = (string)resourceIM.GetObject("Name");
+                    resourceIM.Close();
                     break;
                 }
                 respath = null;

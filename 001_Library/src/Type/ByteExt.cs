@@ -104,9 +104,8 @@ namespace Library.Type
                     float v = 0;
                     try
                     {
-                        // The dot is swapped for a comma before a current-culture parse, so a
-                        // fraction is read as such only where comma is the decimal separator.
-                        v = float.Parse(ms[0].Groups["Dec"].Value.Replace('.', ',')) * _divisor;
+                        // A point or a comma separates the fraction, whatever the current culture.
+                        v = float.Parse(ms[0].Groups["Dec"].Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) * _divisor;
                     }
                     catch
                     {
@@ -199,9 +198,8 @@ namespace Library.Type
             }
             else if (obj is IConvertible)
             {
-                // The double difference is truncated, so gaps smaller than 1 count as equal: 5
-                // against 5.4 gives 0.
-                return (int)(this.ToDouble(System.Globalization.CultureInfo.CurrentCulture) - ((IConvertible)(obj)).ToDouble(System.Globalization.CultureInfo.CurrentCulture));
+                // The sign of the double difference gives the order: 5 sorts before 5.4.
+                return Math.Sign(this.ToDouble(System.Globalization.CultureInfo.CurrentCulture) - ((IConvertible)(obj)).ToDouble(System.Globalization.CultureInfo.CurrentCulture));
             }
             // Objects of any other type compare as equal.
             return 0;

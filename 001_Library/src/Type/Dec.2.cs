@@ -73,7 +73,7 @@ namespace Library.Type
                     float val = 0;
                     try
                     {
-                        val = float.Parse(matches[0].Groups["Dec"].Value.Replace('.', ',')) * _divisor;
+                        val = float.Parse(matches[0].Groups["Dec"].Value.Replace(',', '.'), CultureInfo.InvariantCulture) * _divisor;
                     }
                     catch
                     {
@@ -101,7 +101,9 @@ namespace Library.Type
             {
                 if (!string.IsNullOrEmpty(inputStr)) throw new Exception("Ошибка ввода");
             }
-            _value = checked((short)value);
+            // Decimal input must fit the signed range; hex, binary and time input is the register's
+            // bit pattern.
+            _value = matches.Count == 1 && matches[0].Groups["Dec"].Success ? checked((short)value) : unchecked((short)value);
             return ToString();
         }
 
@@ -145,7 +147,7 @@ namespace Library.Type
             if (obj is Dec1)
                 return _value - ((Dec1)obj)._value;
             if (obj is IConvertible)
-                return (int)(this.ToDouble(CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));  
+                return Math.Sign(this.ToDouble(CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));  
             else return 0;
         }
 
@@ -324,7 +326,7 @@ namespace Library.Type
                     float val = 0;
                     try
                     {
-                        val = float.Parse(matches[0].Groups["Dec"].Value.Replace('.', ',')) * _divisor;
+                        val = float.Parse(matches[0].Groups["Dec"].Value.Replace(',', '.'), CultureInfo.InvariantCulture) * _divisor;
                     }
                     catch
                     {
@@ -352,7 +354,9 @@ namespace Library.Type
             {
                 if (!string.IsNullOrEmpty(inputStr)) throw new Exception("Ошибка ввода");
             }
-            _value = checked((short)value);
+            // Decimal input must fit the signed range; hex, binary and time input is the register's
+            // bit pattern.
+            _value = matches.Count == 1 && matches[0].Groups["Dec"].Success ? checked((short)value) : unchecked((short)value);
             return ToString();
         }
         #endregion
@@ -392,7 +396,7 @@ namespace Library.Type
             if (obj is Dec10)
                 return _value - ((Dec10)obj)._value;
             if (obj is IConvertible)
-                return (int)(this.ToDouble(CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
+                return Math.Sign(this.ToDouble(CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
             else return 0;
         }
 
@@ -566,7 +570,7 @@ namespace Library.Type
                     float val = 0;
                     try
                     {
-                        val = float.Parse(matches[0].Groups["Dec"].Value.Replace('.', ',')) * _divisor;
+                        val = float.Parse(matches[0].Groups["Dec"].Value.Replace(',', '.'), CultureInfo.InvariantCulture) * _divisor;
                     }
                     catch
                     {
@@ -594,7 +598,9 @@ namespace Library.Type
             {
                 if (!string.IsNullOrEmpty(inputStr)) throw new Exception("Ошибка ввода");
             }
-            _value = checked((short)value);
+            // Decimal input must fit the signed range; hex, binary and time input is the register's
+            // bit pattern.
+            _value = matches.Count == 1 && matches[0].Groups["Dec"].Success ? checked((short)value) : unchecked((short)value);
             return ToString();
         }
         #endregion
@@ -634,7 +640,7 @@ namespace Library.Type
             if (obj is Dec100)
                 return _value - ((Dec100)obj)._value;
             if (obj is IConvertible)
-                return (int)(this.ToDouble(CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
+                return Math.Sign(this.ToDouble(CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
             else return 0;
         }
 

@@ -59,9 +59,9 @@ namespace Library.Type
 					float dval = 0;
 					try
 					{
-						// Only decimal input is scaled; the comma form is parsed with the current
-						// culture, and 1.5 gives raw 1500.
-						dval = float.Parse(mc[0].Groups["Dec"].Value.Replace('.', ',')) * _divisor;
+						// Only decimal input is scaled; a point or a comma separates the fraction, so
+						// 1.5 gives raw 1500 in any culture.
+						dval = float.Parse(mc[0].Groups["Dec"].Value.Replace(',', '.'), CultureInfo.InvariantCulture) * _divisor;
 					}
 					catch
 					{
@@ -90,9 +90,9 @@ namespace Library.Type
 				if (!string.IsNullOrEmpty(inputStr))
 					throw new Exception("Ошибка ввода");
 			}
-			// Throws OverflowException outside -32768..32767 raw, which is -32.768..32.767 shown,
-			// so hex above 0x7FFF fails here.
-			_value = checked((short)val);
+			// Decimal input throws OverflowException outside -32.768..32.767; hex, binary and time
+			// input is the register's bit pattern, so 0xFFFF gives raw -1.
+			_value = mc.Count == 1 && mc[0].Groups["Dec"].Success ? checked((short)val) : unchecked((short)val);
 			return ToString();
 		}
 		#endregion
@@ -126,9 +126,8 @@ namespace Library.Type
 		{
 			if (obj == null) return 1;
 			if (obj is Dec1000) return _value - ((Dec1000)obj)._value;
-			// Compares scaled doubles truncated to int, so values less than 1.0 apart give 0:
-			// 1.500 against 2 gives 0.
-			if (obj is IConvertible) return (int)(ToDouble(System.Globalization.CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
+			// Compares scaled doubles by the sign of their difference, so 1.500 sorts before 2.
+			if (obj is IConvertible) return Math.Sign(ToDouble(System.Globalization.CultureInfo.CurrentCulture) - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
 			return 0;   // so comparing with unknown types always works
 		}
 

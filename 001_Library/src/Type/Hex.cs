@@ -24,9 +24,9 @@ namespace Library.Type
 			if (obj == null) return 1;
 			// Values lie in 0..65535, so the int difference never overflows.
 			if (obj is Hex) return _value - ((Hex)obj)._value;
-			// The raw unsigned value is compared with the other's double and the difference is
-			// truncated, so a gap under 1 gives 0.
-			if (obj is IConvertible) return (int)(_value - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
+			// The raw unsigned value is compared with the other's double by the sign of their
+			// difference.
+			if (obj is IConvertible) return Math.Sign(_value - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
 			return 0;   // so comparing with unknown types always works
 		}
 		public int CompareTo(Hex other) { return (int)this - (int)other; }
@@ -79,9 +79,8 @@ namespace Library.Type
 
 		public double ToDouble(IFormatProvider provider)
 		{
-			// Goes through the short conversion, so the bits are read as signed: 0xFFFF gives
-			// -1.0, while ToUInt16 gives 65535.
-			return System.Convert.ToDouble(((short)this));
+			// Unsigned, as ToUInt16: 0xFFFF gives 65535.0.
+			return System.Convert.ToDouble(_value);
 		}
 
 		public short ToInt16(IFormatProvider provider)
@@ -173,9 +172,9 @@ namespace Library.Type
 					float dval = 0;
 					try
 					{
-						// Decimal input is rounded to a whole number, so 12.6 gives 13; the comma
-						// form is parsed with the current culture.
-						dval = float.Parse(mc[0].Groups["Dec"].Value.Replace('.', ','));
+						// Decimal input is rounded to a whole number, so 12.6 gives 13; a point or a
+						// comma separates the fraction in any culture.
+						dval = float.Parse(mc[0].Groups["Dec"].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 					}
 					catch
 					{

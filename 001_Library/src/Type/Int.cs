@@ -20,9 +20,9 @@ namespace Library.Type
         }
         public Int(ushort val)
         {
-            // Stored as signed 16-bit, so 40000 becomes -25536; the implicit UInt16 conversion
-            // also comes here.
-            _value = (short)val;
+            // Widened to int, so 40000 stays 40000; the implicit UInt16 conversion also comes
+            // here.
+            _value = val;
         }
 
         #region Операторы
@@ -50,20 +50,19 @@ namespace Library.Type
         }
         public static Int operator +(Int val1, Int val2)
         {
-            // The sum is cut to 16 bits and passed to the ushort constructor, so 30000 + 30000
-            // gives 60000, stored as -5536.
-            return new Int((UInt16)(val1._value + val2._value));
+            // The sum of the 32-bit values: 30000 + 30000 gives 60000.
+            return new Int(val1._value + val2._value);
         }
 
         public static bool operator ==(Int val1, Int val2)
         {
-            // Compares stored values; a null operand is dereferenced and throws
-            // NullReferenceException.
+            // Compares stored values; null equals only null.
+            if ((object)val1 == null || (object)val2 == null) return (object)val1 == (object)val2;
             return val1._value == val2._value;
         }
         public static bool operator !=(Int val1, Int val2)
         {
-            return !(val1._value == val2._value);
+            return !(val1 == val2);
         }
         #endregion
 
@@ -104,9 +103,8 @@ namespace Library.Type
                     double v = 0;
                     try
                     {
-                        // The dot becomes a comma before a current-culture parse, so a fraction is
-                        // read as such only where comma is the decimal separator.
-                        v = double.Parse(ms[0].Groups["Dec"].Value.Replace('.', ',')) * _divisor;
+                        // A point or a comma separates the fraction, whatever the current culture.
+                        v = double.Parse(ms[0].Groups["Dec"].Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) * _divisor;
                     }
                     catch
                     {
@@ -195,19 +193,19 @@ namespace Library.Type
             }
             else if (obj is Int)
             {
-                // Difference of the 32-bit values; the sign gives the order.
-                return _value - ((Int)obj)._value;
+                // Compares the 32-bit values without overflow.
+                return _value.CompareTo(((Int)obj)._value);
             }
             else if (obj is IConvertible)
             {
-                return (int)(this.ToDouble(System.Globalization.CultureInfo.CurrentCulture) - ((IConvertible)(obj)).ToDouble(System.Globalization.CultureInfo.CurrentCulture));
+                return Math.Sign(this.ToDouble(System.Globalization.CultureInfo.CurrentCulture) - ((IConvertible)(obj)).ToDouble(System.Globalization.CultureInfo.CurrentCulture));
             }
             // Any other object compares as equal.
             return 0;
         }
         public Int32 CompareTo(Int other)
         {
-            return (Int32)(this) - (Int32)(other);
+            return ((Int32)(this)).CompareTo((Int32)(other));
         }
 
         #endregion
@@ -246,8 +244,8 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            // Only the low word counts: -1 gives 65535 and 70000 gives 4464.
-            return System.Convert.ToDouble((UInt16)this) / _divisor;
+            // The whole 32-bit value counts: -1 gives -1 and 70000 gives 70000.
+            return System.Convert.ToDouble(_value) / _divisor;
         }
 
         public Int16 ToInt16(IFormatProvider provider)
@@ -307,7 +305,7 @@ namespace Library.Type
 
         public bool Equals(Int other)
         {
-            // Delegates to ==, so a null argument throws.
+            // Delegates to ==, so a null argument gives false.
             return (this == other);
         }
         public override bool Equals(object other)

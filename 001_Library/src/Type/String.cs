@@ -61,17 +61,20 @@ namespace Library.Type
 			Regex rex = new Regex("(?(^\"(.)+\"$)(\"(?<Text>.+)\")|(?<Text>.+))");
 			System.Text.RegularExpressions.MatchCollection mc = rex.Matches(inputStr);
 
+			string text;
 			if (mc.Count == 1)
 			{
-				_value = mc[0].Groups["Text"].Value;
+				text = mc[0].Groups["Text"].Value;
 			}
 			else
 			{
 					throw new System.Exception("Ошибка ввода");
 			}
 
-			if (_value.Length > _length)
+			// Too long text is refused and the old value kept.
+			if (text.Length > _length)
 				throw new System.Exception(string.Format("Количество символов должно быть равно: {0}", _length));
+			_value = text;
 			return ToString();
 		}
 		#endregion
@@ -80,7 +83,7 @@ namespace Library.Type
 
 		public short[] ToModBusRegisters()
 		{
-			byte[] array8 = System.Text.Encoding.Default.GetBytes(_value);
+			byte[] array8 = System.Text.Encoding.GetEncoding(1251).GetBytes(_value);
 			// Allocates one register per two characters plus one, so "AB" gives { 0x4241, 0 }: the
 			// first character sits in the low byte and a zero register follows.
 			short[] reg = new short[_value.Length / 2 + 1];

@@ -52,8 +52,8 @@ namespace Library.Type
             if (obj is IConvertible)
             {
                 // Other numbers are compared with the packed value, not with minutes since
-                // midnight, and the difference is truncated to int.
-                return (int)(_value - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
+                // midnight.
+                return Math.Sign(_value - ((IConvertible)obj).ToDouble(CultureInfo.CurrentCulture));
             }
 
 			return 0;   // so comparing with unknown types always works
@@ -64,7 +64,7 @@ namespace Library.Type
 
 		public bool Equals(Time other)
 		{
-			return (ushort)this == (ushort)other;
+			return (object)other != null && _value == other._value;
 		}
 
 		#endregion
@@ -114,7 +114,7 @@ namespace Library.Type
 					{
 						// A plain number is the packed value itself: 4656 is 0x1230, which shows
 						// as 12:30.
-						dval = float.Parse(mc[0].Groups["Dec"].Value.Replace('.', ','));
+						dval = float.Parse(mc[0].Groups["Dec"].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 					}
 					catch
 					{
