@@ -79,7 +79,7 @@ namespace Library
         {
             return _dateTimeWrong ? "Неверная дата" : _dateTime.ToString();
         }
-        #region IComparable
+        #region IComparer
         public static int Compare(DateTimeIm x, DateTimeIm y)
         {
             return DateTime.Compare(x._dateTime, y._dateTime);

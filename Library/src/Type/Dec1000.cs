@@ -28,7 +28,7 @@ namespace Library.Type
 		public short[] ToModBusRegisters() { return new short[] { _value }; }
 		#endregion
 
-		#region IInputValidate Members
+		#region IValidateInput Members
 		public string Validate(string inputStr)
 		{
 			// Accepts one token: a colon time, hex with a 0x or x prefix or an h suffix, binary

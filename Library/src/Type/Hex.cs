@@ -135,7 +135,7 @@ namespace Library.Type
 
 		#endregion
 
-		#region IInputModBus Members
+		#region IModBusConvertible Members
 
 		public short[] ToModBusRegisters()
 		{
@@ -144,7 +144,7 @@ namespace Library.Type
 
 		#endregion
 
-		#region IInputValidate Members
+		#region IValidateInput Members
 		public string Validate(string inputStr)
 		{
 			// At most one token is accepted, and its prefix or suffix fixes its kind: 10h and 0x10

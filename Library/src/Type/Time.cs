@@ -34,7 +34,7 @@ namespace Library.Type
 
 		#endregion
 
-		#region ICompareable Members
+		#region IComparable Members
 
 		public int CompareTo(object obj)
 		{
