@@ -30,9 +30,9 @@ namespace Library
         public BitDescription Find(int numberBit)
         {
             _numberBit = numberBit;
-            return base.Find(FindNemberBit);
+            return base.Find(FindNumberBit);
         }
-        private bool FindNemberBit(BitDescription bitDescription)
+        private bool FindNumberBit(BitDescription bitDescription)
         {
             if (_numberBit == bitDescription.BitNumber)
                 return true;

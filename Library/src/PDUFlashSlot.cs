@@ -446,11 +446,11 @@ namespace Library
 
             for (int i = 0; i != EventMsps.Length; i++)
             {
-                byte[] temp3 = new byte[46];
-                Array.Copy(buffer, j, temp3, 0, temp3.Length);
-                j += temp3.Length;
+                byte[] temp = new byte[46];
+                Array.Copy(buffer, j, temp, 0, temp.Length);
+                j += temp.Length;
                 EventMsps[i] = new DataIm.EventMsp();
-                EventMsps[i].FillRecord(temp3);
+                EventMsps[i].FillRecord(temp);
             }
         }
 

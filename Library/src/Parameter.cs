@@ -145,10 +145,10 @@ namespace Library
                 {
                     parameter.GroupName = matches[0].Groups[1].Value;
                     regex = new Regex(@"[0-9]+");
-                    MatchCollection matches2 = regex.Matches(matches[0].Groups[2].Value);
-                    parameter.ParameterNumber = new uint[matches2.Count];
+                    MatchCollection numberMatches = regex.Matches(matches[0].Groups[2].Value);
+                    parameter.ParameterNumber = new uint[numberMatches.Count];
                     int i=0;
-                    foreach (Match match in matches2)
+                    foreach (Match match in numberMatches)
                     {
                         parameter.ParameterNumber[i++] = UInt32.Parse(match.Value);
                     }

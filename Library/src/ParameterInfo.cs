@@ -661,16 +661,16 @@ namespace Library
             }
             else
             {
-                bool finded = false;
+                bool found = false;
                 foreach (RangeItem i in _rangeValue)
                 {
                     if (_value is IComparable && (((IComparable)_value).CompareTo(i.Value) == 0))
                     {
-                        finded = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!finded)
+                if (!found)
                 {
                     string str = "";
                     int p = 0;

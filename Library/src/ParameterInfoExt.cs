@@ -137,7 +137,7 @@ namespace Library
         {
         }
 
-        private string ValueTypeToResorceString()
+        private string ValueTypeToResourceString()
         {
             if (_value is Type.Hex) return "vx";
             if (_value is Type.Bin) return "vb";
@@ -151,7 +151,7 @@ namespace Library
             return "v" + _value.GetType().Name;
         }
 
-        private string ValueTypeToResorceXmlString()
+        private string ValueTypeToResourceXmlString()
         {
             if (_value is Type.Hex) return "x";
             if (_value is Type.Bin) return "b";
@@ -198,10 +198,10 @@ namespace Library
                 nodeRoot.Attributes.Append((XmlAttribute) xmlNodeItem);
             }
 
-            if (!string.IsNullOrEmpty(ValueTypeToResorceXmlString()))
+            if (!string.IsNullOrEmpty(ValueTypeToResourceXmlString()))
             {
                 xmlNodeItem = xmlDocument.CreateAttribute("type");
-                xmlNodeItem.Value = ValueTypeToResorceXmlString();
+                xmlNodeItem.Value = ValueTypeToResourceXmlString();
                 nodeRoot.Attributes.Append((XmlAttribute) xmlNodeItem);
 
                 if (_value is Type.String)
@@ -342,7 +342,7 @@ namespace Library
             else s = "\\";
 
             //тип
-            s += this.ValueTypeToResorceString();
+            s += this.ValueTypeToResourceString();
 
             //флаг скрытия
             s += _hide ? separator + "hide" : "";

@@ -186,12 +186,12 @@ namespace Library
                 enumerator1[0] = _resourceReader.GetEnumerator();
                 enumerator[0] = _resourceReader.GetEnumerator();
                 Hashtable h = new Hashtable();
-                bool flag3 = true;
+                bool isNew = true;
                 while (enumerator[0].MoveNext())
                 {
                     if (enumerator[0].Key.ToString() == nameObject)
                     {
-                        flag3 = false;
+                        isNew = false;
                         h.Add(enumerator[0].Key, o);
                         Console.WriteLine($"Объект {enumerator[0].Key} был изменен");
                     }
@@ -201,7 +201,7 @@ namespace Library
                     }
                 }
 
-                if (flag3)
+                if (isNew)
                 {
                     h.Add(nameObject, o);
                     Console.WriteLine($"Объект {nameObject} был добавлен");

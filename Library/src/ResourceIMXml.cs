@@ -79,17 +79,17 @@ namespace Library
                     previous = CheckAndAddElement(doc.Element("Resource"), docResource.Element("Parameters"), xResource.Element("Parameters"), previous);
                     docResource.Element("Parameters").RemoveNodes();
 
-                    var parsed = (from x in xParams.Elements()
-                                  where PredicateParameter(x) == false
-                                  orderby GetValue(x)
-                                  select x);
-                    docResource.Element("Parameters").Add(parsed);
+                    var otherElements = (from x in xParams.Elements()
+                                         where PredicateParameter(x) == false
+                                         orderby GetValue(x)
+                                         select x);
+                    docResource.Element("Parameters").Add(otherElements);
 
-                    var parsed1 = (from x in xParams.Elements()
-                                   where PredicateParameter(x)
-                                   orderby GetValue(x)
-                                   select x);
-                    docResource.Element("Parameters").Add(parsed1);
+                    var parameterElements = (from x in xParams.Elements()
+                                             where PredicateParameter(x)
+                                             orderby GetValue(x)
+                                             select x);
+                    docResource.Element("Parameters").Add(parameterElements);
                 }
                 previous = CheckAndAddElement(doc.Element("Resource"), docResource.Element("Groups"), xResource.Element("Groups"), previous);
                 doc.Save(newFilePath);
@@ -172,7 +172,7 @@ namespace Library
             {
                 XmlNodeList childNodes = _xmlDocs[j].SelectNodes("Resource");
                 if (childNodes == null || childNodes.Count == 0) return _xmlDocs[_xmlDocs.Count - 1];
-                ChildNodes(childNodes[0].ChildNodes, _xmlDocs[_xmlDocs.Count - 1], _xmlDocs[j], "Resource");
+                MergeChildNodes(childNodes[0].ChildNodes, _xmlDocs[_xmlDocs.Count - 1], _xmlDocs[j], "Resource");
             }
             _xmlDocs[_xmlDocs.Count -1].Save(filePath);
             return _xmlDocs[_xmlDocs.Count - 1];
@@ -189,7 +189,7 @@ namespace Library
             }
         }
 
-        private void ChildNodes(XmlNodeList childNodes, XmlDocument parent, XmlDocument child, string path)
+        private void MergeChildNodes(XmlNodeList childNodes, XmlDocument parent, XmlDocument child, string path)
         {
             string id = null;
             string name = null;
@@ -297,19 +297,19 @@ namespace Library
                 else
                 {
                     bool isid = false;
-                    XmlNodeList nodesInChildNoDoc, nodesInChildDoc;
+                    XmlNodeList nodesInParentDoc, nodesInChildDoc;
                     if (childNode.Attributes != null && childNode.Attributes["id"] != null)
                     {
                         isid = true;
 
-                        nodesInChildNoDoc = parent.SelectNodes(path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]");
+                        nodesInParentDoc = parent.SelectNodes(path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]");
                         nodesInChildDoc = child.SelectNodes(path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]");
 
 
                     }
                     else
                     {
-                        nodesInChildNoDoc = parent.SelectNodes(path + "/" + childNode.Name);
+                        nodesInParentDoc = parent.SelectNodes(path + "/" + childNode.Name);
                         nodesInChildDoc = child.SelectNodes(path + "/" + childNode.Name);
                     }
 
@@ -324,7 +324,7 @@ namespace Library
                             if (nd.Attributes == null || nd.Attributes["remove"] == null) parent.SelectSingleNode(path).AppendChild(parent.ImportNode(nd, true));
                         }
                     }
-                    else if (nodesInChildNoDoc == null || nodesInChildNoDoc.Count == 0 || nodesInChildNoDoc.Count > 1)
+                    else if (nodesInParentDoc == null || nodesInParentDoc.Count == 0 || nodesInParentDoc.Count > 1)
                     {
                         //если нет такого узла в базе, добавляем его, вместе с дочерними
                         foreach (var item in nodesInChildDoc)
@@ -354,15 +354,15 @@ namespace Library
                             if (d == 0) isEquilNode = false;
 
                             if (childNode.Attributes == null || childNode.Attributes["id"] == null)
-                                ChildNodes(childNode.ChildNodes, parent, child, path + "/" + childNode.Name);
+                                MergeChildNodes(childNode.ChildNodes, parent, child, path + "/" + childNode.Name);
                             else
-                                ChildNodes(childNode.ChildNodes, parent, child, path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]");
+                                MergeChildNodes(childNode.ChildNodes, parent, child, path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]");
                         }
                         //обработка атрибутов
                         if (childNode.Attributes == null || childNode.Attributes["id"] == null)
-                            AttributeAnalize(parent, parent.SelectSingleNode(path + "/" + childNode.Name).Attributes, childNode.Attributes);
+                            AttributeAnalyze(parent, parent.SelectSingleNode(path + "/" + childNode.Name).Attributes, childNode.Attributes);
                         else
-                            AttributeAnalize(parent, parent.SelectSingleNode(path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]").Attributes, childNode.Attributes);
+                            AttributeAnalyze(parent, parent.SelectSingleNode(path + "/" + childNode.Name + "[@id =\"" + childNode.Attributes["id"].Value + "\"]").Attributes, childNode.Attributes);
 
                         if (!isEquilNode)
                         {
@@ -410,7 +410,7 @@ namespace Library
             }
         }
 
-        private void AttributeAnalize(XmlDocument parentDoc, XmlAttributeCollection parentAttributes, XmlAttributeCollection childAttributes)
+        private void AttributeAnalyze(XmlDocument parentDoc, XmlAttributeCollection parentAttributes, XmlAttributeCollection childAttributes)
         {
             if (childAttributes.Count == 0) return;
             List<XmlAttribute> removeAttributes = new List<XmlAttribute>();
@@ -511,13 +511,13 @@ namespace Library
                 }
             }
 
-            List<ParameterInfo> rtrnList = new List<ParameterInfo>();
+            List<ParameterInfo> parameterInfos = new List<ParameterInfo>();
             foreach (var item in retList)
             {
                 XmlNode element = item;
-                rtrnList.Add(new ParameterInfo(element));
+                parameterInfos.Add(new ParameterInfo(element));
             }
-            return rtrnList;
+            return parameterInfos;
         }
 
         public static string GetDeviceName(ushort deviceID, string pathRes)

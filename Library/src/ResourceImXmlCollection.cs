@@ -11,11 +11,11 @@ namespace Library
             string[] files = System.IO.Directory.GetFiles(path, "*.rxml", searchOption);
             ResourceImXmlCollection resourceCollection = null;
 
-            foreach (string dir in files)
+            foreach (string file in files)
             {
                 if (resourceCollection == null) resourceCollection = new ResourceImXmlCollection();
                 ResourceIMXml resourceIM = new ResourceIMXml();
-                resourceIM.ResourceImFromFile(dir);
+                resourceIM.ResourceImFromFile(file);
                 resourceCollection.Add(resourceIM);
             }
             return resourceCollection;

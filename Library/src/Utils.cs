@@ -12,16 +12,16 @@ namespace Library
 		public static object CopyObject(object o)
 		{
 			MemoryStream stream = new MemoryStream();
-			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf1 =new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 			// Null gives null; a type that cannot be serialized throws from Serialize, while a
 			// failure on reading back returns null.
 			if (o != null)
 			{
-				bf1.Serialize(stream, o);
+				formatter.Serialize(stream, o);
 				stream.Position = 0;
 				try
 				{
-					return bf1.Deserialize(stream);
+					return formatter.Deserialize(stream);
 				}
 				catch(System.Runtime.Serialization.SerializationException)
 				{

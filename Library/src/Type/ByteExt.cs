@@ -121,11 +121,11 @@ namespace Library.Type
                     int pos = 0;
                     char c;
                     // Dots only group digits: 1.0.1b becomes 101, value 5.
-                    string value2 = ms[0].Groups["Bin"].Value.Replace(".", "");
+                    string bits = ms[0].Groups["Bin"].Value.Replace(".", "");
 
-                    for (int i = 0; i < value2.Length; i++)    // -V104
+                    for (int i = 0; i < bits.Length; i++)    // -V104
                     {
-                        c = value2[i];
+                        c = bits[i];
                         // At most 16 digits are taken; later ones are ignored.
                         if (pos > 15)
                             break;

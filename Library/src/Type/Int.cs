@@ -118,11 +118,11 @@ namespace Library.Type
                 {
                     int pos = 0;
                     char c;
-                    string value2 = ms[0].Groups["Bin"].Value.Replace(".", "");
+                    string bits = ms[0].Groups["Bin"].Value.Replace(".", "");
 
-                    for (int i = 0; i < value2.Length; i++)    // -V104
+                    for (int i = 0; i < bits.Length; i++)    // -V104
                     {
-                        c = value2[i];
+                        c = bits[i];
                         // Binary input is capped at 16 digits, so it yields at most 65535.
                         if (pos > 15)
                             break;
