@@ -8,7 +8,6 @@ namespace Library
     {
         public override System.Type BindToType(string assemblyName,string typeName)
         {
-            System.Type toReturn=null;
             string assemblyLibrary = Assembly.GetExecutingAssembly().FullName;
             switch(typeName)
             {
@@ -54,7 +53,7 @@ namespace Library
                     break;
             }
 
-            return toReturn = System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyLibrary));
+            return System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyLibrary));
         }
     }
 }

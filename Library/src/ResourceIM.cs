@@ -102,7 +102,7 @@ namespace Library
         /// <returns></returns>
         public static string GetDeviceName(ushort deviceID, string pathRes)
         {
-            ResourceIM resourceIm = new ResourceIM();
+            ResourceIM resourceIm;
             string[] arrayRes = Directory.GetFiles((pathRes.Length==0 ? "" : pathRes.Substring(0, pathRes.LastIndexOf('\\'))) + @"\Resource\", "*.resx");
             string nameFile=null;
             foreach (var file in arrayRes)
@@ -128,23 +128,20 @@ namespace Library
         
         public object GetObject(string nameObject)
         {
-            object o=null;
             IDictionaryEnumerator enumerator = _resourceReader.GetEnumerator();
 
             while (enumerator.MoveNext())
             {
                 if (enumerator.Key.ToString() == nameObject)
                 {
-                    o = enumerator.Value;
-                    return (o);
+                    return enumerator.Value;
                 }
             }
             throw new KeyNotFoundException("Объекта с ключом " + nameObject + " не существует");
         }
         public ParameterInfo GetParameter(string nameObject, short value)
         {
-            ParameterInfo parameterInfo = new ParameterInfo(GetFormatString(nameObject), (ushort)value);
-            return (parameterInfo);
+            return new ParameterInfo(GetFormatString(nameObject), (ushort)value);
         }
         public ParameterInfo GetParameter(string nameObject)
         {
@@ -181,23 +178,20 @@ namespace Library
         {
             try
                 {
-                IDictionaryEnumerator[] enumerator = new IDictionaryEnumerator[1];
-                IDictionaryEnumerator[] enumerator1 = new IDictionaryEnumerator[1];
-                enumerator1[0] = _resourceReader.GetEnumerator();
-                enumerator[0] = _resourceReader.GetEnumerator();
+                IDictionaryEnumerator enumerator = _resourceReader.GetEnumerator();
                 Hashtable h = new Hashtable();
                 bool isNew = true;
-                while (enumerator[0].MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    if (enumerator[0].Key.ToString() == nameObject)
+                    if (enumerator.Key.ToString() == nameObject)
                     {
                         isNew = false;
-                        h.Add(enumerator[0].Key, o);
-                        Console.WriteLine($"Объект {enumerator[0].Key} был изменен");
+                        h.Add(enumerator.Key, o);
+                        Console.WriteLine($"Объект {enumerator.Key} был изменен");
                     }
                     else
                     {
-                        h.Add(enumerator[0].Key, enumerator[0].Value);
+                        h.Add(enumerator.Key, enumerator.Value);
                     }
                 }
 
@@ -209,10 +203,10 @@ namespace Library
 
                 if (_resourceReader !=null ) _resourceReader.Close();
                 ResourceWriter resourceWriter = new ResourceWriter(_fileName);
-                enumerator[0] = h.GetEnumerator();
-                while (enumerator[0].MoveNext())
+                enumerator = h.GetEnumerator();
+                while (enumerator.MoveNext())
                 {
-                    resourceWriter.AddResource((string)enumerator[0].Key, enumerator[0].Value);
+                    resourceWriter.AddResource((string)enumerator.Key, enumerator.Value);
                 }
                 resourceWriter.Generate();
                 resourceWriter.Close();

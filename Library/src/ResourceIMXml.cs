@@ -213,9 +213,8 @@ namespace Library
                         int count = 0;
                         XmlNode nodeRemove = node[0];
                         List<XmlNode> xmls = new List<XmlNode>();
-                        foreach (XmlNode item in node)
+                        foreach (XmlNode nd in node)
                         {
-                            XmlNode nd = item;
                             if ((childNode.Attributes == null && nd.Attributes == null) ||
                                 (childNode.Attributes != null && nd.Attributes != null &&
                                  (!((childNode.Attributes.Count != 0 || nd.Attributes.Count != 0) &&
@@ -232,9 +231,8 @@ namespace Library
                         if (count > 1)
                         {
                             count = 0;
-                            foreach (var xmlNode in xmls)
+                            foreach (XmlNode nd in xmls)
                             {
-                                XmlNode nd = xmlNode;
                                 if (nd.InnerText == childNode.InnerText)
                                 {
                                     count++;
@@ -254,9 +252,8 @@ namespace Library
                         int count = 0;
                         XmlNode nodeRemove = nodes[0];
                         List<XmlNode> xmls = new List<XmlNode>();
-                        foreach (XmlNode item in nodes)
+                        foreach (XmlNode nd in nodes)
                         {
-                            XmlNode nd = item;
                             if ((childNode.Attributes == null && nd.Attributes == null) ||
                                 (childNode.Attributes != null && nd.Attributes != null &&
                                  (!((childNode.Attributes.Count != 0 || nd.Attributes.Count != 0) &&
@@ -272,9 +269,8 @@ namespace Library
                         if (count > 1)
                         {
                             count = 0;
-                            foreach (var xmlNode in xmls)
+                            foreach (XmlNode nd in xmls)
                             {
-                                XmlNode nd = xmlNode;
                                 if (nd.InnerText == childNode.InnerText)
                                 {
                                     count++;
@@ -318,18 +314,16 @@ namespace Library
                         //если больше одного такого узла, то добавляем, но запоминаем имя узла, всех его детей с дублированием проходить не будем
                         if (isid) id = childNode.Attributes["id"].Value;
                         name = childNode.Name;
-                        foreach (var item in nodesInChildDoc)
+                        foreach (XmlNode nd in nodesInChildDoc)
                         {
-                            XmlNode nd = (XmlNode)item;
                             if (nd.Attributes == null || nd.Attributes["remove"] == null) parent.SelectSingleNode(path).AppendChild(parent.ImportNode(nd, true));
                         }
                     }
                     else if (nodesInParentDoc == null || nodesInParentDoc.Count == 0 || nodesInParentDoc.Count > 1)
                     {
                         //если нет такого узла в базе, добавляем его, вместе с дочерними
-                        foreach (var item in nodesInChildDoc)
+                        foreach (XmlNode nd in nodesInChildDoc)
                         {
-                            XmlNode nd = (XmlNode)item;
                             parent.SelectSingleNode(path).AppendChild(parent.ImportNode(nd, true));
                         }
                     }
@@ -345,9 +339,8 @@ namespace Library
                         if (childNode.HasChildNodes)
                         {
                             int d = 0;
-                            foreach (var item in childNode.ChildNodes)
+                            foreach (XmlNode nd in childNode.ChildNodes)
                             {
-                                XmlNode nd = (XmlNode)item;
                                 if (nd.NodeType != XmlNodeType.Text && nd.NodeType != XmlNodeType.Comment) d++;
                             }
 
@@ -380,9 +373,8 @@ namespace Library
                                 if (testNodes != null && testNodes.Count >= 1)
                                 {
                                     int count = 0;
-                                    foreach (var item in testNodes)
+                                    foreach (XmlNode n in testNodes)
                                     {
-                                        XmlNode n = (XmlNode)item;
                                         if ((childNode.Attributes == null && n.Attributes == null) ||
                                              (childNode.Attributes != null && n.Attributes != null && (
                                                 (childNode.Attributes.Count == 0 && n.Attributes.Count == 0) ||
@@ -415,29 +407,25 @@ namespace Library
             if (childAttributes.Count == 0) return;
             List<XmlAttribute> removeAttributes = new List<XmlAttribute>();
 
-            foreach (var p in parentAttributes)
+            foreach (XmlAttribute parentAttribute in parentAttributes)
             {
-                var p1 = (XmlAttribute)p;
-                foreach (var o in childAttributes)
+                foreach (XmlAttribute childAttribute in childAttributes)
                 {
-                    var o1 = (XmlAttribute)o;
-                    if (p1.Name == o1.Name) if (string.IsNullOrEmpty(o1.Value)) removeAttributes.Add(p1); else p1.Value = o1.Value;
+                    if (parentAttribute.Name == childAttribute.Name) if (string.IsNullOrEmpty(childAttribute.Value)) removeAttributes.Add(parentAttribute); else parentAttribute.Value = childAttribute.Value;
                 }
             }
 
-            foreach (var o in childAttributes)
+            foreach (XmlAttribute childAttribute in childAttributes)
             {
-                var o1 = (XmlAttribute)o;
                 bool b = false;
-                foreach (var p in parentAttributes)
+                foreach (XmlAttribute parentAttribute in parentAttributes)
                 {
-                    var p1 = (XmlAttribute)p;
-                    if (p1.Name == o1.Name) { b = true; break; }
+                    if (parentAttribute.Name == childAttribute.Name) { b = true; break; }
                 }
                 if (!b)
                 {
-                    XmlAttribute att = parentDoc.CreateAttribute(o1.Name);
-                    att.Value = o1.Value;
+                    XmlAttribute att = parentDoc.CreateAttribute(childAttribute.Name);
+                    att.Value = childAttribute.Value;
                     parentAttributes.Append(att);
                 }
             }
@@ -478,9 +466,8 @@ namespace Library
             List<XmlNode> ourList = new List<XmlNode>();
             List<XmlNode> retList = new List<XmlNode>();
 
-            foreach (var item in _xmlDocs[_xmlDocs.Count - 1].GetElementsByTagName("Parameters")[0].ChildNodes)
+            foreach (XmlNode node in _xmlDocs[_xmlDocs.Count - 1].GetElementsByTagName("Parameters")[0].ChildNodes)
             {
-                XmlNode node = (XmlNode)item;
                 if (node.NodeType == XmlNodeType.Comment) continue;
                 ourList.Add(node);
                 retList.Add(node);
@@ -493,9 +480,8 @@ namespace Library
             for (int i = _xmlDocs.Count - 1; i-- != 0;
                 ourList.Clear(), ourList.AddRange(retList))
             {
-                foreach (var item in _xmlDocs[i].GetElementsByTagName("Parameters")[0].ChildNodes)
+                foreach (XmlNode node in _xmlDocs[i].GetElementsByTagName("Parameters")[0].ChildNodes)
                 {
-                    XmlNode node = (XmlNode)item;
                     if (node.NodeType == XmlNodeType.Comment) continue;
                     bool isFind = false;
                     for (int j = 0; j < ourList.Count; j++)
@@ -514,15 +500,14 @@ namespace Library
             List<ParameterInfo> parameterInfos = new List<ParameterInfo>();
             foreach (var item in retList)
             {
-                XmlNode element = item;
-                parameterInfos.Add(new ParameterInfo(element));
+                parameterInfos.Add(new ParameterInfo(item));
             }
             return parameterInfos;
         }
 
         public static string GetDeviceName(ushort deviceID, string pathRes)
         {
-            ResourceIM resourceIM = new ResourceIM();
+            ResourceIM resourceIM;
             var pref = pathRes.Length == 0 ? "" : pathRes.Substring(0, pathRes.LastIndexOf('\\'));
             string[] files = Directory.GetFiles(pref + "\\Resource\\", "*.resx");
             string respath = null;

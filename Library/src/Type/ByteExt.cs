@@ -157,8 +157,7 @@ namespace Library.Type
 
         public object Clone()
         {
-            ByteExt val = new ByteExt(_value);
-            return val;
+            return new ByteExt(_value);
         }
         #endregion
 

@@ -101,8 +101,7 @@ namespace Library.Type
 
 		public object Clone()
 		{
-			Dec1000 obj = new Dec1000(_value);
-			return obj;
+			return new Dec1000(_value);
 		}
 
 		#endregion

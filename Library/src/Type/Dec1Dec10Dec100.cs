@@ -114,8 +114,7 @@ namespace Library.Type
         /// </summary>
         public object Clone()
         {
-            Dec1 val1 = new Dec1(this._value);
-            return val1;
+            return new Dec1(this._value);
         }
 
         #endregion
@@ -367,8 +366,7 @@ namespace Library.Type
         /// </summary>
         public object Clone()
         {
-            Dec10 val1 = new Dec10(this._value);
-            return val1;
+            return new Dec10(this._value);
         }
         #endregion
 
@@ -611,8 +609,7 @@ namespace Library.Type
         /// </summary>
         public object Clone()
         {
-            Dec100 val1 = new Dec100(this._value);
-            return val1;
+            return new Dec100(this._value);
         }
         #endregion
 

@@ -217,8 +217,7 @@ namespace Library.Type
 
 		public object Clone()
 		{
-			Hex obj = new Hex(_value);
-			return obj;
+			return new Hex(_value);
 		}
 
 		#endregion

@@ -152,8 +152,7 @@ namespace Library.Type
 
         public object Clone()
         {
-            Int val = new Int(_value);
-            return val;
+            return new Int(_value);
         }
         #endregion
 

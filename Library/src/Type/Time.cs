@@ -28,8 +28,7 @@ namespace Library.Type
 
 		public object Clone()
 		{
-			Time obj = new Time(_value);
-			return obj;
+			return new Time(_value);
 		}
 
 		#endregion

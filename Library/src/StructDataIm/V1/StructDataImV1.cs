@@ -52,7 +52,6 @@ namespace Library.StructDataIm.V1
             offs += 6;
 
             Convert.ArrayByteToVar(out source, buffer, offs);
-            _source = 0;
             _source = source;
             offs += (uint)Marshal.SizeOf(_source);
             Convert.ArrayByteToVar(out NewValueParameter, buffer, offs);
@@ -123,7 +122,6 @@ namespace Library.StructDataIm.V1
 
             UInt16 stopCode;
             Convert.ArrayByteToVar(out stopCode, buffer, offs + 6);
-            StopCode = 0;
             StopCode = stopCode;
             offs += (uint)Time.Length;
             Convert.ArrayByteToVar(out TechParametr, buffer, offs);
