@@ -428,7 +428,7 @@ namespace Library
                 DownloadEventMsp(buffer);
             if (_versionPdu >= new Version(3, 2))
             {
-                Convert.ArrayByteToVar(out _serialNumberClearIm, buffer, (uint)142);
+                Convert.ArrayByteToVar(out _serialNumberClearIm, buffer, 142);
                 _dateTimeClearIm = new DateTimeIm(buffer, 144);
             }
             return 0;

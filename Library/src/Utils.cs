@@ -57,7 +57,7 @@ namespace Library
 			QueryPerformanceFrequency(ref frequency);
 			// Divides ticks by ticks per second: 3,000,000 ticks at 10,000,000 per second gives
 			// 0.3.
-			return (float)(current - _start) / (float)frequency;
+			return (float)(current - _start) / frequency;
 		}
 	}
 

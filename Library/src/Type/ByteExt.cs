@@ -42,7 +42,7 @@ namespace Library.Type
         public static implicit operator ByteExt(byte val)
         {
             if (val > 190)
-                return new ByteExt ((Int16)(sbyte)(val));
+                return new ByteExt((sbyte)val);
             else
                 return new ByteExt(val);
         }
@@ -166,7 +166,7 @@ namespace Library.Type
         public Int16[] ToModBusRegisters()
         {
             // One register carries the signed 16-bit value unchanged.
-            return new Int16[] { (Int16)(_value) };
+            return new Int16[] { _value };
         }
 
         public void FromModBusRegisters(Int16[] arrayModbus)

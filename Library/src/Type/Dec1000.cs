@@ -167,7 +167,7 @@ namespace Library.Type
 		public double ToDouble(IFormatProvider provider)
 		{
 			// Scales the signed raw value, so raw -250 gives -0.25.
-			return System.Convert.ToDouble(((short)this)) / 1000.0;
+			return System.Convert.ToDouble((short)this) / _divisor;
 		}
 
 		public short ToInt16(IFormatProvider provider)

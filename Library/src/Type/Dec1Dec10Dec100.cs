@@ -40,7 +40,7 @@ namespace Library.Type
         }
         public static implicit operator short(Dec1 val)
         {
-            return (short)val._value;
+            return val._value;
         }
         public static Dec1 operator +(Dec1 val1, Dec1 val2)
         {
@@ -191,7 +191,7 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            return System.Convert.ToDouble((short)this) / (double)_divisor;
+            return System.Convert.ToDouble((short)this) / _divisor;
         }
 
         public short ToInt16(IFormatProvider provider)
@@ -283,7 +283,7 @@ namespace Library.Type
         }
         public static implicit operator short(Dec10 val)
         {
-            return (short)val._value;
+            return val._value;
         }
         public static Dec10 operator +(Dec10 val1, Dec10 val2)
         {
@@ -434,7 +434,7 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            return System.Convert.ToDouble((short)this) / (double)_divisor;
+            return System.Convert.ToDouble((short)this) / _divisor;
         }
 
         public short ToInt16(IFormatProvider provider)
@@ -526,7 +526,7 @@ namespace Library.Type
         }
         public static implicit operator short(Dec100 val)
         {
-            return (short)val._value;
+            return val._value;
         }
         public static Dec100 operator +(Dec100 val1, Dec100 val2)
         {
@@ -677,7 +677,7 @@ namespace Library.Type
 
         public double ToDouble(IFormatProvider provider)
         {
-            return System.Convert.ToDouble((short)this) / (double)_divisor;
+            return System.Convert.ToDouble((short)this) / _divisor;
         }
 
         public short ToInt16(IFormatProvider provider)

@@ -29,7 +29,7 @@ namespace Library.Type
         public static implicit operator Int(Int16 val)
         {
             // Widened to int, so -5 stays -5.
-            return new Int((int)val);
+            return new Int(val);
         }
         public static implicit operator Int(UInt16 val)
         {
