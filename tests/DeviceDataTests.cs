@@ -3,7 +3,7 @@ using System.Threading;
 using Library;
 using Xunit;
 
-// J11 and J12: device dates, byte conversions, text carrying and timing.
+// Device dates, byte conversions, text carrying and timing.
 public class DeviceDataTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using Library;
 using Library.DataIm;
 using Xunit;
 
-// J8, J9 and J10: the PDU's flash-slot image, saving and loading a slot, and journal records.
+// The PDU's flash-slot image, saving and loading a slot, and journal records.
 public class FlashSlotTests
 {
     static void Put16(byte[] b, int at, int v) { b[at] = (byte)(v >> 8); b[at + 1] = (byte)v; }

@@ -4,7 +4,7 @@ using Library;
 using Library.Type;
 using Xunit;
 
-// J2, J3 and J4: parameter descriptions from resource lines and XML elements, and written back.
+// Parameter descriptions from resource lines and XML elements, and written back.
 public class ParameterInfoTests
 {
     static readonly string[] Temperature =

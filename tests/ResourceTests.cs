@@ -9,7 +9,7 @@ using Library;
 using Library.Type;
 using Xunit;
 
-// J5, J6 and J7: binary and XML resource files.
+// Binary and XML resource files.
 public class ResourceTests : IDisposable
 {
     const string BaseXml =

@@ -3,7 +3,7 @@ using System.Globalization;
 using Library.Type;
 using Xunit;
 
-// J1: operator text to typed values, their display, ModBus registers and comparison.
+// Operator text to typed values, their display, ModBus registers and comparison.
 public class TypeTests
 {
     [Fact]
