@@ -419,7 +419,7 @@ namespace Library
                 s = s + separator + "u" + this._unit;
             }
 
-            // значение по-умую
+            // значение по умолчанию
             if (_valueDefault != null)
             {
                 s = s + separator + "default " + _valueDefault.ToString().Replace(',', '.');
