@@ -6,7 +6,7 @@ using Butek.ModBus;
 namespace Library.Type
 {
     /// <summary>
-    /// 16-битный беззнаковый размер.
+    /// 32-битный знаковый размер.
     /// </summary>
     [Serializable]
     public class Int : IModBusConvertible,  IValidateInput, ICloneable, IComparable, IConvertible, IEquatable<Int>
